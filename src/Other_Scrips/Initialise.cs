@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Initialise : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+		Application.LoadLevel(1);
+	}
+}
