@@ -63,7 +63,7 @@ namespace UnityEngine
 
 		public static void Label(Rect position, Texture image)
 		{
-			Engine.Draw(image == null ? "label (none)" : "label " + image.name);
+			Engine.Draw(image == null ? "(none)" : image.name);
 		}
 
 		public static void Label(Rect position, string text, GUIStyle style)
