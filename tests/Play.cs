@@ -13,9 +13,13 @@ public class Play : IDisposable
 	readonly TextWriter console = Console.Out;
 	readonly string prefs = Path.GetTempFileName();
 
-	public Play(string server = null, string player = null)
+	public Play(string server = null, string player = null, string savedPrefs = null)
 	{
 		File.Delete(prefs);
+		if(savedPrefs != null)
+		{
+			File.WriteAllText(prefs, savedPrefs);
+		}
 		Console.SetOut(output);
 		Program.Start(prefs, server, player);
 	}
@@ -27,6 +31,12 @@ public class Play : IDisposable
 			Program.Command(command);
 		}
 		return this;
+	}
+
+	// From the main menu into the game, past the countdown.
+	public Play Game()
+	{
+		return Do("click Play", "wait 4.2");
 	}
 
 	public string Output
