@@ -39,6 +39,46 @@ public class Play : IDisposable
 		return Do("click Play", "wait 4.2");
 	}
 
+	// Waits, a tenth of a second at a time, until the condition holds or the seconds run out.
+	public bool Until(Func<bool> condition, float seconds)
+	{
+		for(float t = 0; t < seconds && !condition(); t += 0.1f)
+		{
+			Do("wait 0.1");
+		}
+		return condition();
+	}
+
+	// Makes the next block the given one (7 is the mini block) and waits until it falls.
+	public Transform Next(int blockNr)
+	{
+		Manager.a_randomgSpawnOrder[Manager.randomBlockIndex] = blockNr;
+		Assert.True(Until(() => GameObject.FindGameObjectWithTag("Block") != null, 3));
+		Do("wait 0.04");
+		return GameObject.FindGameObjectWithTag("Block").transform;
+	}
+
+	// Holds the drop button until the falling block has landed.
+	public Play Land()
+	{
+		Engine.Hold("Drop", true);
+		Assert.True(Until(() => GameObject.FindGameObjectWithTag("Block") == null, 5));
+		Engine.Hold("Drop", false);
+		return this;
+	}
+
+	// Puts landed cubes, as a block leaves them, in a row at the given columns.
+	public static void Cubes(int row, int fromColumn, int toColumn)
+	{
+		for(int column = fromColumn; column <= toColumn; column++)
+		{
+			GameObject cube = new GameObject("Cube");
+			cube.tag = "Cube";
+			cube.transform.position = new Vector3(0, row, 0);
+			cube.transform.rotation = Quaternion.Euler(270, column * 20, 0);
+		}
+	}
+
 	public string Output
 	{
 		get { return output.ToString(); }

@@ -143,7 +143,7 @@ public class S_Game : MonoBehaviour {
 			gridX += xPos;
 			if(gridX <0)
 			{
-				gridX =0;
+				gridX += S_GameManager.instance.Columbs;
 			}
 			if(gridX> S_GameManager.instance.Columbs-1)
 			{
@@ -395,6 +395,7 @@ public class S_Game : MonoBehaviour {
 	public void OnDisable(){
 		//Unsubscribing from the events
 		S_GameManager.ClearLevelEvent -= ResetGame;
+		S_GameManager.DestroyRowsEvent -= OnComplete2Rows;
 		DisbaleLevelCheck ();
 	}
 
