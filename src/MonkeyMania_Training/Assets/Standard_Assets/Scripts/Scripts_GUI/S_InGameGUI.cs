@@ -208,6 +208,8 @@ public class S_InGameGUI : MonoBehaviour
 		S_GameManager.AwardEarnedEvent += OnAwardEarned;
 		S_GameManager.LevelOverEvent += OnLevelOver;
 		S_GameManager.LevelAdvanceEvent += OnLevelAdvance;
+		S_GameManager.ServerRespondedEvent += OnTurnBtnOn;
+		S_GameManager.PurchaseResponseEvent += PurchaseResponse;
 		countDown = S_GameManager.instance.countDownTime;
 		foreach (Texture2D i in S_GameManager.instance.a_numbers) {
 			h_numbers.Add(i.name, i);
