@@ -90,7 +90,9 @@ public static class Program
 				break;
 			case "buy":
 			case "cancel":
-				AppStore.Buy(S_GameManager.instance.gameObject, int.Parse(name), words[0] == "cancel");
+				AppStore.Request(S_GameManager.instance.gameObject, int.Parse(name));
+				Engine.Frame();
+				AppStore.Answer(S_GameManager.instance.gameObject, int.Parse(name), words[0] == "cancel");
 				break;
 			case "show":
 				Show();

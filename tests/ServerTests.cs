@@ -89,7 +89,10 @@ public class ServerTests : IDisposable
 	{
 		using(Play play = SetUp(new Play(url, "7|0|0|0")))
 		{
-			play.Game().Do("click ExitToMenu");
+			play.Game();
+			Play.Cubes(S_GameManager.rows - 2, 0, 17);
+			play.Do("wait 1.1");
+			Assert.True(play.Manager.B_GamePaused);
 			play.Manager.PurchaseXML(play.Manager.xml_purchaseOptions[1]);
 			play.Do("wait 0.1");
 			Assert.Contains("<purchase>lives10</purchase>", play.Output);
@@ -97,13 +100,13 @@ public class ServerTests : IDisposable
 			Assert.Contains("SERVER INDICATES INSUFFICIANT FUNDS", play.Output);
 			Assert.True(play.Manager.B_GamePaused);
 			server.Grant("7", 4, 9);
-			Play.Cubes(0, 0, 5);
 			play.Manager.PurchaseXML(play.Manager.xml_purchaseOptions[1]);
 			play.Do("wait 0.1");
 			Assert.Equal(4, play.Manager.Lives);
 			Assert.Equal(9, play.Manager.Credits);
 			Assert.False(play.Manager.B_GamePaused);
 			Assert.Empty(GameObject.FindGameObjectsWithTag("Cube"));
+			Assert.True(play.Until(() => GameObject.FindGameObjectWithTag("Block") != null, 2));
 		}
 	}
 }

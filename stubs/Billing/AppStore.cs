@@ -4,9 +4,13 @@ using UnityEngine;
 
 public class AppStore
 {
-	public static void Buy(GameObject listener, int productNr, bool b_buyerBacksOut)
+	public static void Request(GameObject listener, int productNr)
 	{
 		listener.SendMessage("PurchaseRequest", productNr);
+	}
+
+	public static void Answer(GameObject listener, int productNr, bool b_buyerBacksOut)
+	{
 		if(b_buyerBacksOut)
 		{
 			listener.SendMessage("PurchaseCanceled", "the buyer backed out of product " + productNr);
