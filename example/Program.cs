@@ -14,9 +14,18 @@ public static class Program
 		string player = null;
 		for(int i = 0; i + 1 < args.Length; i += 2)
 		{
-			if(args[i] == "--prefs") prefs = args[i + 1];
-			if(args[i] == "--server") server = args[i + 1];
-			if(args[i] == "--player") player = args[i + 1];
+			if(args[i] == "--prefs")
+			{
+				prefs = args[i + 1];
+			}
+			if(args[i] == "--server")
+			{
+				server = args[i + 1];
+			}
+			if(args[i] == "--player")
+			{
+				player = args[i + 1];
+			}
 		}
 		Start(prefs, server, player);
 		string line;
@@ -69,9 +78,9 @@ public static class Program
 				Engine.Frame();
 				break;
 			case "hold":
-				if(isKey) Engine.Key(key, true); else Engine.Hold(name, true);
+				Hold(isKey, key, name, true);
 				Run(float.Parse(words[2], CultureInfo.InvariantCulture));
-				if(isKey) Engine.Key(key, false); else Engine.Hold(name, false);
+				Hold(isKey, key, name, false);
 				Engine.Frame();
 				break;
 			case "click":
@@ -104,6 +113,18 @@ public static class Program
 			default:
 				Console.WriteLine("unknown command: " + line);
 				break;
+		}
+	}
+
+	static void Hold(bool isKey, KeyCode key, string style, bool down)
+	{
+		if(isKey)
+		{
+			Engine.Key(key, down);
+		}
+		else
+		{
+			Engine.Hold(style, down);
 		}
 	}
 
