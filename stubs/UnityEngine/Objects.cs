@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+	public enum HideFlags { None = 0, HideAndDontSave = 13 }
 
 	public class Object
 	{
@@ -44,11 +44,6 @@ namespace UnityEngine
 		public override int GetHashCode()
 		{
 			return base.GetHashCode();
-		}
-
-		public override string ToString()
-		{
-			return name;
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
@@ -100,10 +95,6 @@ namespace UnityEngine
 		internal bool activeSelf = true;
 		internal bool prefab;
 		internal bool keep;
-
-		public GameObject() : this("New Game Object")
-		{
-		}
 
 		public GameObject(string name, params Type[] types)
 		{
@@ -194,11 +185,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null);
 		}
 
 		public void SendMessage(string methodName, object value)
@@ -302,16 +288,6 @@ namespace UnityEngine
 		public T GetComponent<T>() where T : Component
 		{
 			return gameObject.GetComponent<T>();
-		}
-
-		public Component GetComponent(string type)
-		{
-			return gameObject.GetComponent(type);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			gameObject.SendMessage(methodName, value);
 		}
 	}
 

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
 	public enum KeyCode { None, Space, UpArrow, DownArrow, RightArrow, LeftArrow }
 
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 
 	public static class Time
 	{
