@@ -387,10 +387,6 @@ namespace UnityEngine
 			{
 				return ((WWW)c.waitFor).Wait();
 			}
-			if(c.waitFor is Coroutine)
-			{
-				return ((Coroutine)c.waitFor).done;
-			}
 			return true;
 		}
 
@@ -408,7 +404,6 @@ namespace UnityEngine
 			}
 			if(!more || c.stopped)
 			{
-				c.done = true;
 				routines.Remove(c);
 				return;
 			}

@@ -348,7 +348,6 @@ namespace UnityEngine
 		internal IEnumerator routine;
 		internal string name;
 		internal bool stopped;
-		internal bool done;
 		internal object waitFor;
 		internal double resumeAt;
 		internal int stepFrame;
