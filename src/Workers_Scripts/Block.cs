@@ -107,8 +107,10 @@ public class Block : MonoBehaviour {
 			// drop BTN drop
 			if(GUI.RepeatButton(r_btnDrop, string.Empty,styleCtrlDrop)) {
 				Time.timeScale = 7;
-			}else{
+				b_drop = true;
+			}else if(b_drop){
 				Time.timeScale = 1;
+				b_drop = false;
 			}
 		}
 	}

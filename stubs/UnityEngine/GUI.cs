@@ -73,7 +73,10 @@ namespace UnityEngine
 
 		public static void DrawTexture(Rect position, Texture image)
 		{
-			Engine.Draw(image == null ? "texture (none)" : "texture " + image.name);
+			if(position.width > 0 && position.height > 0)
+			{
+				Engine.Draw(image == null ? "texture (none)" : "texture " + image.name);
+			}
 		}
 
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode)

@@ -57,7 +57,7 @@ public class S_Game : MonoBehaviour {
 		dropTime = S_GameManager.instance.DropTime;
 
 		for (int i = 0; i < 3; i++) {
-			S_GameManager.instance.a_randomgSpawnOrder.Add (Random.Range (0, aBlocks.Length - 1));
+			S_GameManager.instance.a_randomgSpawnOrder.Add (Random.Range (0, aBlocks.Length));
 		}
     }
 
@@ -82,7 +82,7 @@ public class S_Game : MonoBehaviour {
 		activeBlock.blockNr = blockSpawn;
 		Instantiate(activeBlock, new Vector3(0, rowAmt - 2, 0), Quaternion.identity);
         iTween.MoveTo(camera, iTween.Hash("position", new Vector3(0, 0, 0), "time", dropTime * 35, "looktarget", activeBlock));
-        S_GameManager.instance.a_randomgSpawnOrder.Add(Random.Range(0, aBlocks.Length - 1));
+        S_GameManager.instance.a_randomgSpawnOrder.Add(Random.Range(0, aBlocks.Length));
         S_GameManager.instance.randomBlockIndex++;
         
     }
@@ -105,7 +105,7 @@ public class S_Game : MonoBehaviour {
 		foreach(Transform segment in block) {
 			//transform the position into grid space
 			float gridXf = Mathf.Round (segment.transform.eulerAngles.y / 20);
-			int gridX = (int)gridXf;
+			int gridX = (int)gridXf % columbAmt;
 			int gridY = (int)segment.transform.position.y;
 			// this segment is placed on the lowest row. But it also needs Angles..
 			if(gridY==0)
@@ -210,7 +210,7 @@ public class S_Game : MonoBehaviour {
 			fullRow = new List<GameObject>();
 
 			foreach (GameObject cube in a_cubes) {
-				int gridX = (int)Mathf.Round(cube.transform.eulerAngles.y/20);
+				int gridX = (int)Mathf.Round(cube.transform.eulerAngles.y/20) % columbAmt;
 				if (cube.transform.position.y == h){
 					if (a_grid[h][gridX]) {
 						fullRow.Add (cube);
@@ -271,11 +271,11 @@ public class S_Game : MonoBehaviour {
 
 		}
 
-		if (a_levelUpCount.Count == 5) {
+		if (a_levelUpCount.Count >= 5) {
 			GameObject tempgo = (GameObject)Instantiate (levels5, Vector3.zero, Quaternion.identity);
 			tempgo.transform.parent = completedBuilding.transform;
 
-			a_levelUpCount.ForEach (Destroy);
+			a_levelUpCount.GetRange (a_levelUpCount.Count - 5, 5).ForEach (Destroy);
 			a_levelUpCount.Clear ();
 		}
 
@@ -289,7 +289,7 @@ public class S_Game : MonoBehaviour {
 	void CalculateSurplus (){
 		int nr = a_yPositions.Count - 1;
 		if (nr >= 0) {
-			GameObject newGO = (GameObject)Instantiate (new GameObject ("Surplus"), Vector3.zero, Quaternion.identity);
+			GameObject newGO = new GameObject ("Surplus");
 			foreach (GameObject go in a_cubes) {
 				if (Mathf.RoundToInt (go.transform.position.y) > a_yPositions [nr]) {
 					go.transform.parent = newGO.transform;
@@ -332,7 +332,7 @@ public class S_Game : MonoBehaviour {
 
 		//log all the cubes in place
 		foreach(GameObject go in a_cubes) {
-			int gridX = (int)Mathf.Round(go.transform.eulerAngles.y/20);
+			int gridX = (int)Mathf.Round(go.transform.eulerAngles.y/20) % columbAmt;
 			int gridY = (int)go.transform.position.y;
 			a_grid[gridY][gridX] = true;
 			
@@ -342,7 +342,7 @@ public class S_Game : MonoBehaviour {
 		fallingCubes = GameObject.FindGameObjectsWithTag("FallingCube");
 		foreach(GameObject go in fallingCubes)
 		{
-			int gridX = (int)Mathf.Round(go.transform.eulerAngles.y/20);
+			int gridX = (int)Mathf.Round(go.transform.eulerAngles.y/20) % columbAmt;
 			int gridY = (int)go.transform.position.y;
 			if(gridX<0)
 			{

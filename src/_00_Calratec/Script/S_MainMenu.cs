@@ -100,6 +100,7 @@ public class S_MainMenu : MonoBehaviour
 		
 		var button_img_005 = StyleBtnSound.normal.background;
 		r_btnSound = new Rect(r_UI_Group.width - button_img_005.width * scalePercent, r_UI_Group.height - button_img_005.height * scalePercent, button_img_005.width * scalePercent, button_img_005.height * scalePercent);
+		r_noteBG = new Rect(Screen.width * .5f - 512 * scalePercent, Screen.height * .5f - 128 * scalePercent, 1024 * scalePercent, 256 * scalePercent);
 	}
 	void OnGUI()
 	{

@@ -336,7 +336,7 @@ public class S_GameManager : MonoBehaviour {
 		mainTime = PlayerPrefs.GetInt("time");
 		defaultLives = PlayerPrefs.GetInt("totalLives");
 		Lives = PlayerPrefs.GetInt("lives");
-		DropTime = PlayerPrefs.GetInt("dropTime");
+		DropTime = PlayerPrefs.GetFloat("dropTime");
 		difficulty = PlayerPrefs.GetInt("difficulty");
 		
 		// get the level advancement index
@@ -533,7 +533,8 @@ public class S_GameManager : MonoBehaviour {
 				else if(currentLevel + value <= levelsPerStage-1)
 				{
 					// use stages
-					Stage++;
+					currentLevel += value;
+					CheckLevelTriggers();
 				}
 			}
 		}
@@ -609,11 +610,11 @@ public class S_GameManager : MonoBehaviour {
 		get { return lives; }
 		set 
 		{ 
-			lives = value;
-			if(value < 0)
+			if(value < lives)
 			{ 
 				b_usedLife = true;
 			}
+			lives = value;
 		}
 	}
 	
@@ -1128,6 +1129,10 @@ public class S_GameManager : MonoBehaviour {
 		if(tempValue <= 5)
 		{
 			h_allowedPowerUps["allowed_"+powerUpEarned] = (int) h_allowedPowerUps["allowed_"+powerUpEarned]+qty;
+		}
+		else
+		{
+			h_allowedPowerUps["allowed_"+powerUpEarned] = 5;
 		}
 	
 		OnDisable();

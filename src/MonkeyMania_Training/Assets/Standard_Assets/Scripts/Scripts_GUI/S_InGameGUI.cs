@@ -308,7 +308,7 @@ public class S_InGameGUI : MonoBehaviour
 		levelW = 280 * scalePercent;
 		levelH = 300 * scalePercent;
 		leveltxtW = imgLevelIndBG.width * 0.5f * scalePercent;
-		leveltxtH = (imgLevelIndBG.height * 0.5f - 50 * scalePercent) * scalePercent;
+		leveltxtH = (imgLevelIndBG.height * 0.5f - 50) * scalePercent;
 		imgNotiW = (imgSI + imgNotificationBG.width) * scalePercent;
 		imgNotiH = (imgSI + imgNotificationBG.height) * scalePercent;
 		space_30 = 30 * scalePercent;
@@ -572,9 +572,13 @@ public class S_InGameGUI : MonoBehaviour
 		GUI.Label(r_LF_txtTime, time, style_LF_Text);
 		GUI.Button(r_LF_btnInfo, string.Empty, styleBtnInfo);
 		if (GUI.Button(r_LF_btnMenu, string.Empty, styleBtnMenu)) {
-			h_numbers.Clear();
 			Time.timeScale = 1;
 			Application.LoadLevel(0);
+		}
+		if (GUI.Button(r_LF_btnReplay, string.Empty, styleBtnPlay)) {
+			UnPause();
+			S_GameManager.instance.ClearCurrentLevel();
+			currentGUIMethod = InGame;
 		}
 		if (GUI.Button(r_LF_btnSound, string.Empty, S_GameManager.instance.CurrentSoundBtnStyle)) {
 			S_GameManager.instance.B_Sound = !S_GameManager.instance.B_Sound;
@@ -593,7 +597,6 @@ public class S_InGameGUI : MonoBehaviour
 		GUI.Label(r_LF_txtTime, time, style_LF_Text);
 		GUI.Button(r_LF_btnInfo, string.Empty, styleBtnInfo);
 		if (GUI.Button(r_LF_btnMenu, string.Empty, styleBtnMenu)) {
-			h_numbers.Clear();
 			Time.timeScale = 1;
 			Application.LoadLevel(0);
 		}
@@ -613,7 +616,6 @@ public class S_InGameGUI : MonoBehaviour
 			currentGUIMethod = Instructions;
 		}
 		if (GUI.Button(r_P_btnMenu, string.Empty, styleBtnMenu)) {
-			h_numbers.Clear();
 			Time.timeScale = 1;
 			Application.LoadLevel(0);
 		}
@@ -718,6 +720,7 @@ public class S_InGameGUI : MonoBehaviour
 		S_GameManager.LevelOverEvent -= OnLevelOver;
 		S_GameManager.PurchaseResponseEvent -= PurchaseResponse;
 		S_GameManager.LevelAdvanceEvent -= OnLevelAdvance;
+		h_numbers.Clear();
 	}
     
 	private void Pause()
