@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -35,6 +36,14 @@ public class GameplayTests
 			Assert.Equal(7, Time.timeScale);
 			Assert.True(y - block.position.y >= 3);
 			Engine.Hold("Drop", false);
+			play.Do("wait 0.04");
+			Assert.Equal(1, Time.timeScale);
+			Engine.Key(KeyCode.Space, true);
+			play.Do("wait 0.1");
+			Assert.Equal(7, Time.timeScale);
+			Engine.Key(KeyCode.Space, false);
+			play.Do("wait 0.04");
+			Assert.Equal(1, Time.timeScale);
 			int row = (int)block.position.y;
 			Play.Cubes(row + 1, 2, 2);
 			Play.Cubes(row, 0, 0);
@@ -49,7 +58,7 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void TurningRightFromColumnZeroIsRefusedByACubeInColumnSeventeen()
+	public void ColumnZeroMeetsColumnSeventeenAndTakesAnglesJustUnder360()
 	{
 		using(Play play = new Play())
 		{
@@ -58,6 +67,16 @@ public class GameplayTests
 			S_Game.instance.UpdateGrid();
 			play.Do("press RightArrow");
 			Assert.Equal(0, block.eulerAngles.y);
+		}
+		using(Play play = new Play())
+		{
+			play.Game();
+			GameObject cube = new GameObject("Cube");
+			cube.tag = "Cube";
+			cube.transform.rotation = Quaternion.Euler(270, 359.99f, 0);
+			play.Next(7);
+			play.Land();
+			Assert.Contains(" 1 #.................\n   0 #.................", Program.Tower());
 		}
 	}
 
@@ -77,6 +96,20 @@ public class GameplayTests
 			Assert.Contains(" 1 #.................\n   0 ##...............#", Program.Tower());
 			Assert.True(play.Until(() => GameObject.FindGameObjectWithTag("Block") != null, 2));
 			Assert.Equal("Block3(Clone)", GameObject.FindGameObjectWithTag("Block").name);
+		}
+	}
+
+	[Fact]
+	public void EveryBlockComesUpInTheSpawnOrder()
+	{
+		using(Play play = new Play())
+		{
+			for(int game = 0; game < 35; game++)
+			{
+				play.Do("click Play", "wait 0.1", "click ExitToMenu", "click Menu", "wait 0.1");
+			}
+			Assert.Equal(105, play.Manager.a_randomgSpawnOrder.Count);
+			Assert.Contains(6, play.Manager.a_randomgSpawnOrder);
 		}
 	}
 
@@ -148,6 +181,24 @@ public class GameplayTests
 			Assert.DoesNotContain("mm_4Rows", play.Output);
 			Assert.Equal("Levels5(Clone)", S_Game.instance.completedBuilding.transform.GetChild(0).name);
 			Assert.Contains("holds 5 rings:", Program.Tower());
+		}
+		using(Play play = new Play())
+		{
+			play.Game();
+			play.Manager.a_levelAdvancementAmounts[0] = 10;
+			play.Manager.a_randomgSpawnOrder[play.Manager.randomBlockIndex + 1] = 1;
+			for(int rings = 4; rings > 0; rings -= 2)
+			{
+				for(int row = 0; row < rings; row++)
+				{
+					Play.Cubes(row, 0, 16);
+				}
+				play.Next(1);
+				play.Do("press UpArrow", "press RightArrow");
+				play.Land().Do("wait 5");
+			}
+			Assert.Equal("Levels5(Clone)", S_Game.instance.completedBuilding.transform.GetChild(1).name);
+			Assert.Contains("holds 6 rings:", Program.Tower());
 		}
 		using(Play play = new Play())
 		{
@@ -230,6 +281,36 @@ public class GameplayTests
 			play.Do("wait 1");
 			Assert.Equal(0, play.Manager.Lives);
 			Assert.Contains("levelFailedBG", play.Drawn);
+		}
+	}
+
+	[Fact]
+	public void LevelFailedPlaysOnWithTheNextLifeWhichCostsSurvivor()
+	{
+		using(Play play = new Play())
+		{
+			play.Game().Next(0);
+			play.Manager.Lives = 2;
+			play.Land();
+			Play.Cubes(S_GameManager.rows - 2, 0, 17);
+			play.Do("wait 1.1", "click Play");
+			Assert.False(play.Manager.B_GamePaused);
+			Assert.Empty(GameObject.FindGameObjectsWithTag("Cube"));
+			Assert.Equal(4, play.Next(0).childCount);
+			play.Manager.Difficulty = 2;
+			Assert.DoesNotContain("mm_Survivor", play.Output);
+		}
+	}
+
+	[Fact]
+	public void LevelMovesWithinItsStage()
+	{
+		using(Play play = new Play())
+		{
+			typeof(S_GameManager).GetField("levelsPerStage", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(play.Manager, 3);
+			play.Manager.Level = 1;
+			Assert.Equal(1, play.Manager.Level);
+			Assert.Equal(0, play.Manager.Stage);
 		}
 	}
 
