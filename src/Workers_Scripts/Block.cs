@@ -42,12 +42,12 @@ public class Block : MonoBehaviour {
 		scalePercent = S_GameManager.instance.scalePercent;
 		
 		Texture2D texLeft = styleCtrlLeft.normal.background;
-		float btnW = (float)texLeft.width * scalePercent;
-		float btnH = (float)texLeft.height * scalePercent;
+		float btnW = texLeft.width * scalePercent;
+		float btnH = texLeft.height * scalePercent;
 		
 		Texture2D texRot = styleCtrlRotate.normal.background;
-		float btnWRot = (float)texRot.width * scalePercent;
-		float btnHRot = (float)texRot.height * scalePercent;
+		float btnWRot = texRot.width * scalePercent;
+		float btnHRot = texRot.height * scalePercent;
 		
 		r_btnLeft = new Rect(0, Screen.height - btnH, btnW, btnH);
 		r_btnRight = new Rect(Screen.width - btnW, Screen.height - btnH, btnW, btnH);

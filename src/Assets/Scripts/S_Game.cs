@@ -104,8 +104,7 @@ public class S_Game : MonoBehaviour {
 		// test all the segments to check their row before moving them down
 		foreach(Transform segment in block) {
 			//transform the position into grid space
-			float gridXf = Mathf.Round (segment.transform.eulerAngles.y / 20);
-			int gridX = (int)gridXf % columbAmt;
+			int gridX = (int)Mathf.Round (segment.transform.eulerAngles.y / 20) % columbAmt;
 			int gridY = (int)segment.transform.position.y;
 			// this segment is placed on the lowest row. But it also needs Angles..
 			if(gridY==0)
@@ -137,8 +136,7 @@ public class S_Game : MonoBehaviour {
 		//test all the segments to check their row before moving the block
 		foreach(Transform segment in block) {
 			//transform the position into grid space
-			float gridXf = Mathf.Round (segment.transform.eulerAngles.y / 20);
-			int gridX = (int)gridXf;
+			int gridX = (int)Mathf.Round (segment.transform.eulerAngles.y / 20);
 			int gridY = (int)segment.transform.position.y;
 			gridX += xPos;
 			if(gridX <0)

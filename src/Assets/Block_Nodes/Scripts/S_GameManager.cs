@@ -247,7 +247,7 @@ public class S_GameManager : MonoBehaviour {
 	
 	private void OnProcessData(XmlDocument xmlDoc)
 	{
-		XmlNode tempXMLNode = ((XmlNode)xmlDoc).ChildNodes.Item(1);
+		XmlNode tempXMLNode = xmlDoc.ChildNodes.Item(1);
 		string tempXMLKey = tempXMLNode.Name;
 		if(tempXMLKey == "setup")
 		{
@@ -447,8 +447,7 @@ public class S_GameManager : MonoBehaviour {
 					string tempString = tempStageScoreList[i].InnerText;
 					if(tempString.EndsWith("|"))
 					{ 
-						char[] myChar = {'|'};
-						tempString = tempString.TrimEnd(myChar);
+						tempString = tempString.TrimEnd('|');
 						print (tempString);
 					}
 					string[] tempInnerText = tempString.Split('|');

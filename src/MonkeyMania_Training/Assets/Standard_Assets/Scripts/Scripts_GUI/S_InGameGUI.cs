@@ -195,14 +195,13 @@ public class S_InGameGUI : MonoBehaviour
 
 		Texture2D btnClose = StyleBtnClose.normal.background;
 		r_btnClose = new Rect(instSize - btnClose.width * scalePercent, 60, (btnClose.width * scalePercent), (btnClose.height * scalePercent));
-		GUIStyle d = style_LF_Text;
 		Font fontToUse = S_GameManager.instance.FontToUse;
 		style_TxtBuyLives.font = fontToUse;
 		style_BtnBuyLives.font = fontToUse;
 		style_Lives.font = fontToUse;
 		style_OOL_CreditsText.font = fontToUse;
 		style_OOL_Text.font = fontToUse;
-		d.font = fontToUse;
+		style_LF_Text.font = fontToUse;
 
 		imgSI = Screen.width < 800 ? 10 : 0;
 		S_GameManager.AwardEarnedEvent += OnAwardEarned;
@@ -260,8 +259,7 @@ public class S_InGameGUI : MonoBehaviour
 		}
         
 		if (b_showLevelAdvance) {
-			string l = (S_GameManager.instance.Difficulty + 1).ToString();
-			char[] levelDigits = l.ToCharArray();
+			char[] levelDigits = (S_GameManager.instance.Difficulty + 1).ToString().ToCharArray();
 			GUI.BeginGroup(r_LevelAdvance);
 			for (int rev = 0; rev < levelDigits.Length; rev++) {
 				Texture2D numberImg = h_numbers[levelDigits[rev].ToString()];
@@ -285,7 +283,7 @@ public class S_InGameGUI : MonoBehaviour
 		#region Setup Textures
 		Texture2D imgBtnExit = style_BtnExitToMenu.normal.background;
 		Texture2D guiBtn = style_BtnPU0.active.background;
-		Texture2D imgNum0 = h_numbers[0.ToString()];
+		Texture2D imgNum0 = h_numbers["0"];
 		Texture2D imgB = a_livesImgs[0];
 		Texture2D imgPreviewCube = a_previews[0];
 		Texture2D imgLocation = style_Lives.normal.background;
