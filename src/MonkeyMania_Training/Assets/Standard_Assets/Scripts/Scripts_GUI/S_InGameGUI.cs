@@ -339,13 +339,13 @@ public class S_InGameGUI : MonoBehaviour
 		Texture2D imgBtnMenu = styleBtnMenu.normal.background;
 		#endregion
 		#region Setup Sizes
-		float s = imgLevelFailedBG.width * scalePercent;
+		float bgSize = imgLevelFailedBG.width * scalePercent;
 		float scBtnInf = imgBtnInfo.width * scalePercent;
 		float scBtnMen = imgBtnMenu.width * scalePercent;
-		float a = 90 * scalePercent;
-		float b = 50 * scalePercent;
-		float v = 380 * scalePercent;
-		float w = 50 * scalePercent;
+		float levelTxtW = 90 * scalePercent;
+		float levelTxtH = 50 * scalePercent;
+		float scoreTxtW = 380 * scalePercent;
+		float scoreTxtH = 50 * scalePercent;
 		#endregion
 		#region Custom Positions, write - read - translocate - scale
 		v_mlf_txtLevel = new Vector2(580 * scalePercent, 476 * scalePercent);
@@ -358,12 +358,12 @@ public class S_InGameGUI : MonoBehaviour
 		v_mlf_btnSound = new Vector2(742 * scalePercent, 750 * scalePercent);
 		#endregion
 		#region Individual positioning rects
-		r_LF_btnGroup = new Rect(Screen.width * 0.5f - s * 0.5f, Screen.height * 0.5f - s * 0.5f, s, s);
-		r_LF_imgBG = new Rect(0, 0, s, s);
-		r_LF_txtScore = new Rect(v_mlf_txtScore.x, v_mlf_txtScore.y, v, w);
-		r_LF_txtTime = new Rect(v_mlf_txtTime.x, v_mlf_txtTime.y, v, w);
-		r_LF_txtLevel = new Rect(v_mlf_txtLevel.x, v_mlf_txtLevel.y, a, b);
-		r_LF_txtLives = new Rect(v_mlf_txtLives.x, v_mlf_txtLives.y, a, b);
+		r_LF_btnGroup = new Rect(Screen.width * 0.5f - bgSize * 0.5f, Screen.height * 0.5f - bgSize * 0.5f, bgSize, bgSize);
+		r_LF_imgBG = new Rect(0, 0, bgSize, bgSize);
+		r_LF_txtScore = new Rect(v_mlf_txtScore.x, v_mlf_txtScore.y, scoreTxtW, scoreTxtH);
+		r_LF_txtTime = new Rect(v_mlf_txtTime.x, v_mlf_txtTime.y, scoreTxtW, scoreTxtH);
+		r_LF_txtLevel = new Rect(v_mlf_txtLevel.x, v_mlf_txtLevel.y, levelTxtW, levelTxtH);
+		r_LF_txtLives = new Rect(v_mlf_txtLives.x, v_mlf_txtLives.y, levelTxtW, levelTxtH);
 		r_LF_btnInfo = new Rect(v_mlf_btnInfo.x, v_mlf_btnInfo.y, scBtnInf, scBtnInf);
 		r_LF_btnMenu = new Rect(v_mlf_btnMenu.x, v_mlf_btnMenu.y, scBtnMen, scBtnMen);
 		r_LF_btnReplay = new Rect(v_mlf_btnReplay.x, v_mlf_btnReplay.y, scBtnMen, scBtnMen);
@@ -374,11 +374,11 @@ public class S_InGameGUI : MonoBehaviour
 	private void SetupMenuOutOfLives()
 	{
 		#region Texture sizes
-		float s = imgOutOfLivesBG.width * scalePercent;
-		float a = 250 * scalePercent;
-		float b = 68 * scalePercent;
-		float c = 300 * scalePercent;
-		float d = 68 * scalePercent;
+		float bgSize = imgOutOfLivesBG.width * scalePercent;
+		float txtW = 250 * scalePercent;
+		float txtH = 68 * scalePercent;
+		float creditsW = 300 * scalePercent;
+		float creditsH = 68 * scalePercent;
 		Texture2D imgBtnPurchaseOption = style_BtnBuyLives.normal.background;
 		float imgBtnOptW = imgBtnPurchaseOption.width * scalePercent;
 		float imgBtnOptH = imgBtnPurchaseOption.height * scalePercent;
@@ -395,13 +395,13 @@ public class S_InGameGUI : MonoBehaviour
 		Vector2 v_btnPurRestart = new Vector2(222 * scalePercent, 847 * scalePercent);
 		Vector2 v_btnBuyCredits = new Vector2(552 * scalePercent, 847 * scalePercent);
 		#endregion
-		r_OOL_imgBG = new Rect(0, 0, s, s);
+		r_OOL_imgBG = new Rect(0, 0, bgSize, bgSize);
 		#region Individual positioning rects
-		r_OOL_btnGroup = new Rect(Screen.width * 0.5f - s * 0.5f, Screen.height * 0.5f - s * 0.5f, s, s);
-		r_OOL_score = new Rect(v_scoreBegin.x, v_scoreBegin.y, a, b);
-		r_OOL_level = new Rect(v_levelBegin.x, v_levelBegin.y, a, b);
-		r_OOL_time = new Rect(v_timeBegin.x, v_timeBegin.y, a, b);
-		r_OOL_credits = new Rect(v_creditsBegin.x, v_creditsBegin.y, c, d);
+		r_OOL_btnGroup = new Rect(Screen.width * 0.5f - bgSize * 0.5f, Screen.height * 0.5f - bgSize * 0.5f, bgSize, bgSize);
+		r_OOL_score = new Rect(v_scoreBegin.x, v_scoreBegin.y, txtW, txtH);
+		r_OOL_level = new Rect(v_levelBegin.x, v_levelBegin.y, txtW, txtH);
+		r_OOL_time = new Rect(v_timeBegin.x, v_timeBegin.y, txtW, txtH);
+		r_OOL_credits = new Rect(v_creditsBegin.x, v_creditsBegin.y, creditsW, creditsH);
 		r_OOL_txtOpt0 = new Rect(v_txtPos_option0.x, v_txtPos_option0.y, imgBtnOptW, imgBtnOptH);
 		r_OOL_txtOpt1 = new Rect(v_txtPos_option1.x, v_txtPos_option1.y, imgBtnOptW, imgBtnOptH);
 		r_OOL_txtOpt2 = new Rect(v_txtPos_option2.x, v_txtPos_option2.y, imgBtnOptW, imgBtnOptH);
@@ -420,7 +420,7 @@ public class S_InGameGUI : MonoBehaviour
 		Texture2D imgBtnMenu = styleBtnMenu.normal.background;
 		#endregion
 		#region Setup sizes
-		float s = imgLevelFailedBG.width * scalePercent;
+		float bgSize = imgLevelFailedBG.width * scalePercent;
 		float scBtnInf = imgBtnInfo.width * scalePercent;
 		float scBtnMen = imgBtnMenu.width * scalePercent;
 		#endregion
@@ -431,8 +431,8 @@ public class S_InGameGUI : MonoBehaviour
 		v_mp_btnSound = new Vector2(742 * scalePercent, 750 * scalePercent);
 		#endregion
 		#region Individual positioning rects
-		r_P_btnGroup = new Rect(Screen.width * 0.5f - s * 0.5f, Screen.height * 0.5f - s * 0.5f, s, s);
-		r_P_imgBG = new Rect(0, 0, s, s);
+		r_P_btnGroup = new Rect(Screen.width * 0.5f - bgSize * 0.5f, Screen.height * 0.5f - bgSize * 0.5f, bgSize, bgSize);
+		r_P_imgBG = new Rect(0, 0, bgSize, bgSize);
 		r_P_btnInfo = new Rect(v_mp_btnInfo.x, v_mp_btnInfo.y, scBtnInf, scBtnInf);
 		r_P_btnMenu = new Rect(v_mp_btnMenu.x, v_mp_btnMenu.y, scBtnMen, scBtnMen);
 		r_P_btnReplay = new Rect(v_mp_btnReplay.x, v_mp_btnReplay.y, scBtnMen, scBtnMen);
