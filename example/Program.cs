@@ -157,14 +157,14 @@ public static class Program
 		}
 	}
 
-	// The tower's rows from top to bottom over 18 columns: # a landed cube, o a cube of the falling block.
+	// The tower's rows from top to bottom over its columns: # a landed cube, o a cube of the falling block.
 	public static string Tower()
 	{
 		int rows = S_GameManager.rows + 2;
 		char[][] grid = new char[rows][];
 		for(int r = 0; r < rows; r++)
 		{
-			grid[r] = new string('.', 18).ToCharArray();
+			grid[r] = new string('.', S_GameManager.columbs).ToCharArray();
 		}
 		foreach(GameObject go in GameObject.FindGameObjectsWithTag("Cube"))
 		{
@@ -193,7 +193,7 @@ public static class Program
 	static void Mark(char[][] grid, Transform cube, char mark)
 	{
 		int row = (int)Math.Round(cube.position.y);
-		int column = (int)Math.Round(cube.eulerAngles.y / 20) % 18;
+		int column = (int)Math.Round(cube.eulerAngles.y / 20) % S_GameManager.columbs;
 		if(row >= 0 && row < grid.Length)
 		{
 			grid[row][column] = mark;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's object model (Object, GameObject, Component, Behaviour, MonoBehaviour):
-// only the members that Monkey Mania's scripts call, behaving as the engine does where a job depends on it.
+// only the members that Monkey Mania's scripts call, behaving as the engine does where the game depends on it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
