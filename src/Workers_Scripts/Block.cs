@@ -56,7 +56,7 @@ public class Block : MonoBehaviour {
 		
 		rotIndicator = 0;
 		if(!S_Game.instance.CheckGridVer(transform)){
-			S_Game.instance.DisbaleLevelCheck();
+			S_Game.instance.DisableLevelCheck();
 			AfterDrop();
 			S_GameManager.instance.LevelOver();
 		}

@@ -394,10 +394,10 @@ public class S_Game : MonoBehaviour {
 		//Unsubscribing from the events
 		S_GameManager.ClearLevelEvent -= ResetGame;
 		S_GameManager.DestroyRowsEvent -= OnComplete2Rows;
-		DisbaleLevelCheck ();
+		DisableLevelCheck ();
 	}
 
-	public void DisbaleLevelCheck()
+	public void DisableLevelCheck()
 	{
 		Block.OnBreakUp -= AddLevelCheck;
 	}

@@ -457,9 +457,9 @@ public class S_GameManager : MonoBehaviour {
 					for(int j = 0; j < tempInnerText.Length; j++)
 					{
 						// separate time and score
-						string[] tempSpiltString = tempInnerText[j].Split('-');
-						a_levelScores[i][j] = int.Parse(tempSpiltString[0]);
-						a_levelTimes[i][j] = int.Parse(tempSpiltString[1]);
+						string[] tempSplitString = tempInnerText[j].Split('-');
+						a_levelScores[i][j] = int.Parse(tempSplitString[0]);
+						a_levelTimes[i][j] = int.Parse(tempSplitString[1]);
 					}
 		}
 
